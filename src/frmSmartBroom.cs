@@ -327,9 +327,7 @@ namespace SmartBroom
 			DataView dv = new DataView(dt,"V<>-1","",DataViewRowState.CurrentRows);
 			int i,count;
 			int avg=0,avgC;
-			// The last row of the view is left out of both the sum and the divisor. With a single
-			// non-obstacle cell, count is zero and the division throws.
-			count = dv.Count-1;
+			count = dv.Count;
 			for(i = 0;i<count;i++)
 			{
 				int tempC;
