@@ -230,8 +230,8 @@ namespace SmartBroom
 					}
 				}
 				// Integer division, plus one: neighbours 2, 3 and 4 give 9/3+1 = 4. If every
-				// neighbour is an obstacle or off-grid, count is zero and this throws.
-				avgC = (avg/count)+1;
+				// neighbour is an obstacle or off-grid, count is zero and the robot stays put.
+				avgC = (count == 0 ? 0 : avg/count)+1;
 				// The current cell is updated before the robot moves on, so the next tick sees
 				// this cell's new count among its neighbours.
 				addNewValue(curX,curY,avgC);
@@ -240,6 +240,7 @@ namespace SmartBroom
 				curY = r2;
 				markTheNode(r1,r2,true);
 			}	
+			timer2.Stop();
 			timer1.Enabled = true;
 			timer1.Start();
 		}
@@ -301,13 +302,14 @@ namespace SmartBroom
 						}
 					}					
 				}
-				avgC = (avg/count)+1;
+				avgC = (count == 0 ? 0 : avg/count)+1;
 				addNewValue(curX,curY,avgC);
 				markTheNode(curX,curY,false);
 				curX = r1;
 				curY = r2;
 				markTheNode(r1,r2,true);
 			}	
+			timer1.Stop();
 			timer2.Enabled = true;
 			timer2.Start();
 		}
@@ -414,7 +416,7 @@ namespace SmartBroom
 						}
 					}
 				}
-				avgC = (avg/count)+1;
+				avgC = (count == 0 ? 0 : avg/count)+1;
 				addNewValue(curX,curY,avgC);
 				markTheNode(curX,curY,false);
 				curX = r1;
@@ -510,7 +512,7 @@ namespace SmartBroom
 						}
 					}					
 				}
-				avgC = (avg/count)+1;
+				avgC = (count == 0 ? 0 : avg/count)+1;
 				addNewValue(curX,curY,avgC);
 				markTheNode(curX,curY,false);
 				curX = r1;

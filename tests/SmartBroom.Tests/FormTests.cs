@@ -119,6 +119,25 @@ namespace SmartBroom.Tests
 		}
 
 		[Fact]
+		public void AWalledInRobotStaysOnItsCell()
+		{
+			using(frmSmartBroom form = Open())
+			{
+				form.timer1.Interval = 1;
+				form.timer2.Interval = 1;
+				Cell(form, 0, 1).PerformClick();
+				Cell(form, 1, 0).PerformClick();
+				Press(form, "BtnLapKernelFour");
+				Pump(100);
+				Cell(form, 1, 1).PerformClick();
+				Press(form, "BtnLapKernelEight");
+				Pump(100);
+				Assert.Equal("1", Cell(form, 0, 0).Text);
+				Assert.Equal(0, Cell(form, 0, 0).ImageIndex);
+			}
+		}
+
+		[Fact]
 		public void ResetStopsTheWalkAndClearsEveryCell()
 		{
 			using(frmSmartBroom form = Open())
