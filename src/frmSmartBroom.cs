@@ -39,8 +39,8 @@ namespace SmartBroom
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.Configuration.AppSettingsReader resources = new System.Configuration.AppSettingsReader();
-            System.Resources.ResourceManager resources1 = new System.Resources.ResourceManager(typeof(frmSmartBroom));
+            System.Configuration.AppSettingsReader configurationAppSettings = new System.Configuration.AppSettingsReader();
+            System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(frmSmartBroom));
             this.BtnLapKernelFour = new System.Windows.Forms.Button();
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.imageList1 = new System.Windows.Forms.ImageList(this.components);
@@ -60,14 +60,14 @@ namespace SmartBroom
             // 
             // timer1
             // 
-            this.timer1.Enabled = ((bool)(resources.GetValue("timer1.Enabled", typeof(bool))));
-            this.timer1.Interval = ((int)(resources.GetValue("timer1.Interval", typeof(int))));
+            this.timer1.Enabled = ((bool)(configurationAppSettings.GetValue("timer1.Enabled", typeof(bool))));
+            this.timer1.Interval = ((int)(configurationAppSettings.GetValue("timer1.Interval", typeof(int))));
             this.timer1.Tick += new System.EventHandler(this.timer1_tick);
             // 
             // imageList1
             // 
             this.imageList1.ImageSize = new System.Drawing.Size(40, 40);
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources1.GetObject("imageList1.ImageStream")));
+            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             // 
             // BtnReset
@@ -90,8 +90,8 @@ namespace SmartBroom
             // 
             // timer2
             // 
-            this.timer2.Enabled = ((bool)(resources.GetValue("timer2.Enabled", typeof(bool))));
-            this.timer2.Interval = ((int)(resources.GetValue("timer2.Interval", typeof(int))));
+            this.timer2.Enabled = ((bool)(configurationAppSettings.GetValue("timer2.Enabled", typeof(bool))));
+            this.timer2.Interval = ((int)(configurationAppSettings.GetValue("timer2.Interval", typeof(int))));
             this.timer2.Tick += new System.EventHandler(this.timer2_tick);
             // 
             // frmSmartBroom
