@@ -164,8 +164,7 @@ namespace SmartBroom
 
 		private void bt_Click(object sender, System.EventArgs e)
 		{
-			ExtButton btn = new ExtButton();
-			btn = (ExtButton)sender;
+			ExtButton btn = (ExtButton)sender;
 			int X,Y;
 			X = btn.X;
 			Y = btn.Y;
@@ -362,16 +361,14 @@ namespace SmartBroom
 			// Assumes the cell exists; an off-grid coordinate makes dv[0] throw.
 			dv[0]["V"] = avg;
 			ExtButton ebt;
-			var sa  = dv[0]["OBJ"];
-			ebt       = (ExtButton)sa;
+			ebt = (ExtButton)dv[0]["OBJ"];
 			ebt.Text = avg.ToString();
 		}
 		private void markTheNode(int X,int Y,bool Mark)
 		{
 			DataView dv = new DataView(dt,"X="+X.ToString()+" And Y="+Y.ToString(),"",DataViewRowState.CurrentRows);
 			ExtButton ebt;
-			var sa = dv[0]["OBJ"];
-			ebt      = (ExtButton)sa;
+			ebt = (ExtButton)dv[0]["OBJ"];
 			// Image 0 shows the robot's current cell, image 1 a cell already cleaned, and image 2
 			// an empty cell.
 			if(Mark)
@@ -447,8 +444,7 @@ namespace SmartBroom
 					int id = (j*20)+i;
 					DataView dv = new DataView(dt,"ID="+id.ToString(),"",DataViewRowState.CurrentRows);
 					ExtButton btn;
-					var sa = dv[0]["OBJ"];
-					btn  = (ExtButton)sa;
+					btn = (ExtButton)dv[0]["OBJ"];
 					// Obstacles are cleared as well, since every count goes back to zero.
 					dv[0]["V"] = 0;
 					btn.ImageIndex = 2;
