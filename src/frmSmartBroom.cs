@@ -196,7 +196,6 @@ namespace SmartBroom
 			// Each run starts from row 0, column 0, whatever the previous position was.
 			curX = 0;
 			curY = 0;
-			Random r = new Random();
 			if(AnyNonVisited())
 			{
 				int avg = 0,count = 0;
@@ -250,7 +249,6 @@ namespace SmartBroom
 			int min = 0;
 			curX = 0;
 			curY = 0;
-			Random r = new Random();
 			if(AnyNonVisited())
 			{
 				int avg = 0,count = 0;
@@ -381,7 +379,6 @@ namespace SmartBroom
 		{
 			int r1 = 0,r2 = 0;
 			int min = 0;
-			Random r = new Random();
 			// timer1 drives the eight-neighbour walk from the shared curX and curY left by the
 			// button handler.
 			if(AnyNonVisited())
